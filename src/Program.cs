@@ -35,8 +35,13 @@ namespace TutorialFileCopy
             Process process = Process.Start(startinfo);
             Console.WriteLine("Compiling frameworks...Please wait about 5 to 10 minutes");
             // Blocks until the build exits, so the copy only sees output from a finished build;
-            // the exit code is not checked.
+            // a failed build copies nothing.
             process.WaitForExit();
+            if (process.ExitCode != 0)
+            {
+                Console.WriteLine("Compiling frameworks failed with exit code " + process.ExitCode);
+                return;
+            }
             Console.WriteLine("Frameworks are compiled. start copy files");
             process.Close();
             process.Dispose();

@@ -63,5 +63,8 @@ public class ProgramTests
         string[] lines = Run(DialogResult.Yes, "/missing").Split('\n');
         Assert.Equal(2, lines.Count(l => l.StartsWith("copy: ")));
         Assert.Equal(2, lines.Count(l => l.StartsWith("Could not find a part of the path")));
+
+        File.WriteAllText(dir + "/a.cs", "class A {");
+        Assert.DoesNotContain("copy: ", Run(DialogResult.Yes, "/target"));
     }
 }
